@@ -33,14 +33,14 @@ public class EndScreenController : MonoBehaviour
 
         // shouldDisplayText makes sure the text is switched on only the first time the transition
         // is idle.
-        if(transition.getState() == TransitionController.State.Idle && shouldDisplayText)
+        if(transition.getState() == TransitionController.State.None && shouldDisplayText)
         {
             text.enabled = true;
             shouldDisplayText = false;
         }
 
         // The scene changes only after the fade started by the tap has finished.
-        if(starting && transition.getState() == TransitionController.State.Idle)
+        if(starting && transition.getState() == TransitionController.State.None)
 		{
 		    GameController.instance.Reset();
             Application.LoadLevel("TitleScreen");

@@ -23,7 +23,7 @@ public class IntroController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (starting && transition.getState() == TransitionController.State.Idle)
+        if (starting && transition.getState() == TransitionController.State.None)
         {
             Application.LoadLevel("Splash");
         }

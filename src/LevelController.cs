@@ -56,7 +56,7 @@ public class LevelController : MonoBehaviour
 	
 	private void FixedUpdate()
 	{
-	    if(restarting && transition.getState() == TransitionController.State.Idle)
+	    if(restarting && transition.getState() == TransitionController.State.None)
 	    {
         	// Finish has already called NextLevel, which sets this flag after the last level.
         	// Clearing it here keeps the flag from carrying into the next run.

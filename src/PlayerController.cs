@@ -197,7 +197,7 @@ public class PlayerController : MonoBehaviour
 			// the fade are ignored.
 			if(Input.GetKeyDown(KeyCode.LeftArrow) || Input.GetKeyDown(KeyCode.RightArrow) || leftDown || rightDown)
 			{
-				if(level.transition.getState() == TransitionController.State.Idle)
+				if(level.transition.getState() == TransitionController.State.None)
 				{
 					currentAnimation = PlayerAnimation.TakingOff;
                     takingOff.Reset();

@@ -43,13 +43,13 @@ public class StartController : MonoBehaviour
 	
 	void Update () 
 	{
-		if(LevelController.getPlayer().getState() == PlayerController.PlayerState.Normal)
+		if(LevelController.getPlayer().getState() == PlayerController.PlayerState.WaitingForStart)
 		{
 			idle.UpdateAnimation(spriteRenderer);
 		}
 		else 
 		{
-			if(oldPlayerState == PlayerController.PlayerState.Normal)
+			if(oldPlayerState == PlayerController.PlayerState.WaitingForStart)
 			{
 				disapearing.Reset();
 				rightKey.rigidbody2D.gravityScale = 0.3f;
