@@ -141,6 +141,8 @@ public class JobTests
 		Assert.Equal(PlayerController.PlayerAnimation.Twisting, player.getCurrentAnimation());
 		AudioSource sound = player.gameObject.GetComponents<AudioSource>()[0];
 		Assert.Equal("twist", sound.clip.name);
+		Play.Frames(30);
+		Assert.InRange(Play.Find("sleepParticle").Count, 9, 10);
 	}
 
 	[Fact]
@@ -174,7 +176,7 @@ public class JobTests
 	{
 		Play.Load("Level");
 		GameController game = GameController.instance;
-		for(int i = 0; i < 7; i++)
+		for(int i = 0; i < 6; i++)
 		{
 			game.NextLevel();
 		}
@@ -186,6 +188,12 @@ public class JobTests
 		Engine.Trigger(player.gameObject, Play.Find("finish")[0].collider2D);
 		Assert.Equal(2, game.totalDoveInGame);
 		Assert.True(Scenes.level.gameObject.GetComponents<AudioSource>()[0].isPlaying);
+		Play.Frames(14);
+		Assert.Equal("mat_05", game.getCurrentLevelName());
+		Assert.Equal("Level", Engine.scene);
+
+		player = Play.TakeOff();
+		Engine.Trigger(player.gameObject, Play.Find("finish")[0].collider2D);
 		Play.Frames(14);
 		Assert.Equal("EndScreen", Engine.scene);
 		Assert.False(game.shouldStartEndScreen);
