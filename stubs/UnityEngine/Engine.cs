@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		public const float step = 1.0f / 60;
+		internal const float step = 1.0f / 60;
 
 		// The running scene's objects.
 		public static readonly List<GameObject> objects = new List<GameObject>();
@@ -243,7 +243,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None,
 		LeftArrow,
 		RightArrow,
 	}
