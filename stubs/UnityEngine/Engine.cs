@@ -70,19 +70,20 @@ namespace UnityEngine
 		// The object hit something at point.
 		public static void Collide(GameObject target, Vector2 point)
 		{
-			Collision2D collision = new Collision2D { contacts = new[] { new ContactPoint2D { point = point } } };
-			foreach(MonoBehaviour b in target.GetComponents<MonoBehaviour>())
-			{
-				send(b, "OnCollisionEnter2D", collision);
-			}
+			sendAll(target, "OnCollisionEnter2D", new Collision2D { contacts = new[] { new ContactPoint2D { point = point } } });
 		}
 
 		// The object entered the other's trigger.
 		public static void Trigger(GameObject target, Collider2D other)
 		{
+			sendAll(target, "OnTriggerEnter2D", other);
+		}
+
+		private static void sendAll(GameObject target, string message, object arg)
+		{
 			foreach(MonoBehaviour b in target.GetComponents<MonoBehaviour>())
 			{
-				send(b, "OnTriggerEnter2D", other);
+				send(b, message, arg);
 			}
 		}
 
@@ -137,10 +138,7 @@ namespace UnityEngine
 			if(!o.prefab && c is MonoBehaviour b)
 			{
 				waking.Add(b);
-				if(holding == 0)
-				{
-					wake();
-				}
+				wake();
 			}
 			return c;
 		}
@@ -164,9 +162,10 @@ namespace UnityEngine
 			return copy;
 		}
 
+		// Awake for new scripts, once no scene build or copy is under way.
 		private static void wake()
 		{
-			while(waking.Count > 0)
+			while(holding == 0 && waking.Count > 0)
 			{
 				MonoBehaviour b = waking[0];
 				waking.RemoveAt(0);
