@@ -24,7 +24,7 @@ public class EndScreenController : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-	    if(Input.GetMouseButtonDown(0))
+	    if(Input.GetMouseButtonDown(0) && transition.getState() == TransitionController.State.None)
         {
             transition.Fade(TransitionController.State.FadeIn);
             starting = true;

@@ -116,15 +116,15 @@ public class LevelController : MonoBehaviour
             {
                 // A layer element is read only when its first child is text. Other element names
                 // are ignored, and layers are filled in document order.
-                if(node.Name == "active" && node.FirstChild.NodeType == XmlNodeType.Text)
+                if(node.Name == "active" && node.FirstChild?.NodeType == XmlNodeType.Text)
                 {
                     processLayer(map, node.InnerText);
                 }
-                else if(node.Name == "bg" && node.FirstChild.NodeType == XmlNodeType.Text)
+                else if(node.Name == "bg" && node.FirstChild?.NodeType == XmlNodeType.Text)
                 {
                     processLayer(bg, node.InnerText);
                 }
-                else if(node.Name == "fg" && node.FirstChild.NodeType == XmlNodeType.Text)
+                else if(node.Name == "fg" && node.FirstChild?.NodeType == XmlNodeType.Text)
                 {
                     processLayer(fg, node.InnerText);
                 }

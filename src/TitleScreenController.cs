@@ -18,7 +18,7 @@ public class TitleScreenController : MonoBehaviour
 	// Update is called once per frame
 	void Update() 
 	{
-		if(Input.GetMouseButtonDown(0)) 
+		if(Input.GetMouseButtonDown(0) && transition.getState() == TransitionController.State.None) 
 		{
 			transition.Fade(TransitionController.State.FadeIn);
 			starting = true;

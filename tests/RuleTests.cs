@@ -9,10 +9,10 @@ using Xunit;
 public class RuleTests
 {
 	[Fact]
-	public void LevelLayersPlaceCountsGapsUnknownNamesAndTheStartAndSimplifyEnclosedWalls()
+	public void LevelLayersSkipEmptyOnesPlaceCountsGapsUnknownNamesAndTheStartAndSimplifyEnclosedWalls()
 	{
 		File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "test_level.xml"),
-			"<level w=\"5\" h=\"4\"><bg>background_clouds_1,-:2,furniture1</bg><active>wall:8,unknown,wall:3,-,start</active><fg>-:2,furniture1</fg></level>");
+			"<level w=\"5\" h=\"4\"><bg/><bg>background_clouds_1,-:2,furniture1</bg><active>wall:8,unknown,wall:3,-,start</active><fg>-:2,furniture1</fg></level>");
 		Play.Load("Level");
 		TextWriter console = Console.Out;
 		StringWriter log = new StringWriter();
