@@ -37,7 +37,7 @@ public class CameraController : MonoBehaviour
     private void FixedUpdate()
     {
         Vector3 current = this.transform.position;
-        Vector3 target = (Vector3)this.player.transform.position;
+        Vector3 target = this.player.transform.position;
 
         Vector3 planeDirection;
         planeDirection.x = Mathf.Cos(Mathf.Deg2Rad * this.player.rigidbody2D.rotation);

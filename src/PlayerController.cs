@@ -394,7 +394,7 @@ public class PlayerController : MonoBehaviour
 		{
 			// Only the first contact point is used for the impact effect.
 			ContactPoint2D point = collision.contacts[0];
-			smack.PlayEffect((Vector3)point.point);
+			smack.PlayEffect(point.point);
 
             state = PlayerState.Awaking;
             currentAnimation = PlayerAnimation.Dead;

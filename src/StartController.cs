@@ -37,7 +37,7 @@ public class StartController : MonoBehaviour
 		rightKey.rigidbody2D.gravityScale = 0.0f;
 		rightKey.renderer.enabled = false;
 
-		audio = gameObject.AddComponent<AudioSource>() as AudioSource;
+		audio = gameObject.AddComponent<AudioSource>();
 		audio.clip = Resources.Load("sfx/start") as AudioClip;
 	}
 	

@@ -11,7 +11,7 @@ public class TitleScreenController : MonoBehaviour
 	{
 		transition.Fade(TransitionController.State.FadeOut);
 
-		audio = gameObject.AddComponent<AudioSource>() as AudioSource;
+		audio = gameObject.AddComponent<AudioSource>();
 		audio.clip = Resources.Load("sfx/bird") as AudioClip;
 	}
 	
