@@ -52,7 +52,7 @@ public class CameraController : MonoBehaviour
         Vector3 distance = target - current;
         // Closes a quarter of the remaining gap each step. A gap of 1.0 becomes 0.75, then 0.5625,
         // so the camera eases in without overshooting.
-        speed = distance / (4.0f);
+        speed = distance / 4.0f;
     
         current += speed;
         current.z = -1;

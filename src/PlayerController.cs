@@ -441,7 +441,7 @@ public class PlayerController : MonoBehaviour
             Vector3 angles = transform.eulerAngles;
 
             offset.x = Mathf.Cos((angles.z + 30.0f) * Mathf.Deg2Rad) * 0.17f + (0.5f - Random.value) * 0.1f;
-            offset.y = Mathf.Sin((transform.eulerAngles.z + 30.0f) * Mathf.Deg2Rad) * 0.17f + (0.5f - Random.value) * 0.1f;
+            offset.y = Mathf.Sin((angles.z + 30.0f) * Mathf.Deg2Rad) * 0.17f + (0.5f - Random.value) * 0.1f;
             particle.transform.position = transform.position + offset;
 
             Destroy(particle, 0.8f);
