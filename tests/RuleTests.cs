@@ -1,4 +1,4 @@
-// The rules the jobs rest on: level layers, the game's level order, the player's controls and
+// The rules the game rests on: level layers, the game's level order, the player's controls and
 // drift, frame animation.
 using System;
 using System.IO;

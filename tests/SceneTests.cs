@@ -1,10 +1,10 @@
-// One test a job, played through the example's scenes.
+// Each part of the game, played through the example's scenes.
 using System.Linq;
 using UnityEngine;
 using Xunit;
 using State = TransitionController.State;
 
-public class JobTests
+public class SceneTests
 {
 	[Fact]
 	public void GameControllerIsKeptAcrossScenesWithItsMusic()
